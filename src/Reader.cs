@@ -127,9 +127,8 @@ namespace Quabera
         {
             CreateLogWriter();
             _log.WriteNewInstance(port.PortName);
-            // Device is never assigned on this path, so members that read Device.Type fail for
-            // readers built from a SerialPort.
             _connection = Connection.Create(port);
+            Device = new Device() { Type = _connection.Type };
             Initialize(init, strategy);
         }
         #endregion
@@ -252,12 +251,12 @@ namespace Quabera
 
             // SYN means the reader answered with an error frame; StxEtxException parses the error
             // code out of it.
-            if (resp.StartsWith(SYN.ToString()))
+            if (resp.StartsWith(SYN.ToString(), StringComparison.Ordinal))
             {
                 _log.Write("SYN received", resp);
                 throw new StxEtxException(resp);
             }
-            if (ack && !resp.StartsWith(ACK.ToString()))
+            if (ack && !resp.StartsWith(ACK.ToString(), StringComparison.Ordinal))
             {
                 _log.Write("Framing Error", resp);
                 throw new StxEtxFramingException(resp);

@@ -148,7 +148,7 @@ namespace Quabera
         {
             string _cmd = _sb.ToString();
             // ETX must be the second-to-last character, because the last is the checksum.
-            if (_cmd.StartsWith("\x02") && _cmd.Substring(_cmd.Length - 2, 1).Equals("\x03"))
+            if (_cmd.StartsWith("\x02", StringComparison.Ordinal) && _cmd.Substring(_cmd.Length - 2, 1).Equals("\x03"))
             {
                 // Drops STX, ETX and checksum; the key is upper-cased, so file keys must be upper
                 // case to match.
@@ -157,6 +157,7 @@ namespace Quabera
                 if (_command.ContainsKey(_cmdp))
                 {
                     Response _r = _command[_cmdp];
+                    System.Threading.Thread.Sleep(_r.Delay);
                     _resp = "\x06\x02" + _r.Data + "\x03";
                 }
                 else

@@ -16,9 +16,8 @@ namespace Quabera
             _resp = resp;
             // The last character of the frame is the checksum the reader sent.
             _received = (byte)resp.ToCharArray()[resp.Length - 1];
-            // XOR over the whole frame, checksum included, so this is the received checksum XORed
-            // with the correct one, not the correct one alone.
-            _expected = (byte)Reader.Checksum(resp);
+            // The checksum of everything received before it.
+            _expected = (byte)Reader.Checksum(resp.Substring(0, resp.Length - 1));
         }
         /// <summary>
         /// Gets the response. The response contains a checksum error.

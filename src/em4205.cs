@@ -46,4 +46,12 @@ namespace Quabera
         Word13 = 0x2000,
         Protection = 0x4000,
     }
+
+    /// <summary>
+    /// Provides the ISO 15693 EM 4205 commands.
+    /// </summary>
+    public class Em4205 : TransponderProtocolBase
+    {
+        internal Em4205(Reader reader) : base(reader) { }
+    }
 }

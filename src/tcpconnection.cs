@@ -32,7 +32,7 @@ namespace Quabera
         {
             // Reflects the socket state from the last operation, so a dropped peer may still show
             // as open until a read or write fails.
-            get { return _client.Client.Connected; }
+            get { return _client.Connected; }
         }
 
         public override bool CanNegotiate

@@ -1,0 +1,9 @@
+namespace Quabera
+{
+    /// <summary>
+    /// The key of a system setting; its values are the reader's setting numbers.
+    /// </summary>
+    public enum GlobalSetting : byte
+    {
+    }
+}
