@@ -50,8 +50,14 @@ namespace Quabera
             return devices.ToArray();
         }
 
+        /// <summary>
+        /// Searches for readers connected via USB.
+        /// </summary>
         protected abstract List<Device> SearchUsb();
 
+        /// <summary>
+        /// Searches for Bluetooth devices of the Bluetooth types set in type.
+        /// </summary>
         protected abstract List<Device> SearchBluetooth(ConnectionType type);
 
         private static List<Device> SearchSerial()

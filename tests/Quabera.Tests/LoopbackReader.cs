@@ -18,7 +18,7 @@ namespace Quabera.Tests
     {
         public readonly ConcurrentDictionary<string, string> Commands = new ConcurrentDictionary<string, string>();
         public readonly ConcurrentQueue<string> Received = new ConcurrentQueue<string>();
-        public string Name = "SIL1500-0056";
+        public const string Name = "SIL1500-0056";
         /// <summary>
         /// The status character of the replies; ACK unless a test sets another.
         /// </summary>

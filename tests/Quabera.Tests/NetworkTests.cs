@@ -79,7 +79,7 @@ namespace Quabera.Tests
             Assert.Equal(ConnectionType.Usb, usb.Type);
 
             Device tcp = Assert.Single(Reader.GetTcpIpPorts(300));
-            Assert.Equal("SIL1500-0056", tcp.Name);
+            Assert.Equal(LoopbackReader.Name, tcp.Name);
             Assert.Equal(IPAddress.Loopback, tcp.Address);
             Assert.Equal(ConnectionType.TcpIp, tcp.Type);
 
@@ -100,7 +100,7 @@ namespace Quabera.Tests
             Reader reader = new Reader(IPAddress.Loopback);
 
             Device found = reader.SystemControl.ResetAndRediscoverDevice(10, 1, 10);
-            Assert.Equal("SIL1500-0056", found.Name);
+            Assert.Equal(LoopbackReader.Name, found.Name);
             Assert.Equal(ConnectionType.TcpIp, found.Type);
             Assert.Equal(IPAddress.Loopback, found.Address);
             Assert.Contains("1000", _loopback.Received);
