@@ -22,8 +22,7 @@ namespace Quabera
                 {
                     var stream = File.OpenRead(f + "/idVendor");
                     var reader = new StreamReader(stream);
-                    // Only devices with vendor id 0x197e are read further; the file handles of
-                    // other vendors are left open.
+                    // Only devices with vendor id 0x197e are read further.
                     if (UInt16.Parse(reader.ReadLine(), System.Globalization.NumberStyles.HexNumber) == (0x197e))
                     {
                         reader.Close();
@@ -34,11 +33,12 @@ namespace Quabera
                         dev.Name = reader.ReadLine();
                         dev.Type = ConnectionType.Usb;
                         string name = f.Substring(f.LastIndexOf(Path.DirectorySeparatorChar) + 1);
-                        // The tty node under interface 1.0 gives the serial device name; a missing
-                        // directory throws out of the search.
-                        var subnodes = Directory.GetDirectories(f + "/" + name + ":1.0/tty");
+                        // The tty node under interface 1.0 gives the serial device name; a device
+                        // without that directory has no tty.
+                        string ttys = f + "/" + name + ":1.0/tty";
+                        var subnodes = Directory.Exists(ttys) ? Directory.GetDirectories(ttys) : new string[0];
                         // The device is added only when exactly one tty exists; otherwise it is
-                        // skipped and its readers are left open.
+                        // skipped.
                         if (subnodes.Length == 1)
                         {
                             dev.Port = "/dev/" + subnodes[0].Substring(subnodes[0].LastIndexOf(Path.DirectorySeparatorChar) + 1);
@@ -47,6 +47,7 @@ namespace Quabera
                             devices.Add(dev);
                         }
                     }
+                    reader.Close();
                 }
             }
 

@@ -554,8 +554,7 @@ namespace Quabera
                 // commands.
                 StxEtxEsc(); //first init
 
-                // After three failures _devinfo may still be null, and HandleDeviceIrregularities
-                // then throws on its Name.
+                // The third failure escapes, so _devinfo is never left null.
                 for (int i = 0; i < RETRIES; i++) //tries to init 3 times max
                 {
                     try
@@ -566,6 +565,8 @@ namespace Quabera
                     {
                         // A timeout is treated as a stale link: the port is reopened and the
                         // reader escaped before the next try.
+                        if ((i + 1) == RETRIES)
+                            throw;
                         Close();
                         Open();
                         Thread.Sleep(250);
@@ -576,7 +577,7 @@ namespace Quabera
                     {
                         // Only DeviceNotReady is retried; any other reader error aborts
                         // initialization.
-                        if (exc.Code != StxEtxError.DeviceNotReady)
+                        if ((exc.Code != StxEtxError.DeviceNotReady) || ((i + 1) == RETRIES))
                             throw;
                         else
                             StxEtxEsc();
@@ -689,13 +690,21 @@ namespace Quabera
                         catch (StxEtxException exc)
                         {
                             // Only a rejected parameter value means "try a slower rate"; any other
-                            // reader error escapes, and a timeout escapes too, leaving ReadTimeout
-                            // at 500.
+                            // reader error escapes, and a timeout escapes too, both with the
+                            // previous ReadTimeout restored.
                             if (exc.Code != StxEtxError.InvalidParameterValue)
+                            {
+                                _connection.ReadTimeout = _defaultTimeout;
                                 throw;
+                            }
 
                             _log.Write("Baud rate not supported!");
                             continue;
+                        }
+                        catch (TimeoutException)
+                        {
+                            _connection.ReadTimeout = _defaultTimeout;
+                            throw;
                         }
 
                         break;
@@ -761,7 +770,7 @@ namespace Quabera
 
         /// <summary>
         /// Blocks until the inventory thread ends; without force the thread still drains responses
-        /// until one yields no tags.
+        /// until one yields no tags or none comes in time.
         /// </summary>
         internal void StopRealTimeInventory(bool force)
         {
@@ -787,7 +796,7 @@ namespace Quabera
                 do
                 {
                     // A timeout leaves this at -1, so waiting continues instead of ending the
-                    // round.
+                    // round, until a stop is asked for.
                     _tagcount = -1;
                     try
                     {
@@ -796,18 +805,36 @@ namespace Quabera
                         Inventory _inv = _param.Parse(_resp);
                         foreach (Tag _t in _inv)
                         {
-                            if ((RealTimeInventoryTag != null) && (_t != null))
-                                RealTimeInventoryTag(_t);
+                            // Copied first, so a handler removed meanwhile on another thread
+                            // can't leave it null between the check and the call.
+                            RealTimeInventoryTagHandler _handler = RealTimeInventoryTag;
+                            if ((_handler != null) && (_t != null))
+                                _handler(_t);
                         }
                         _tagcount = _inv.Tags.Count;
                         _totalcount += _tagcount;
                     }
-                    catch (TimeoutException) { }
+                    catch (TimeoutException)
+                    {
+                        // Once a stop is asked for, a timeout ends the round, since the reader
+                        // may no longer answer.
+                        if (_stop)
+                            _tagcount = 0;
+                    }
+                    catch (Exception exc)
+                    {
+                        // Any other failure is logged and ends the inventory, so it can't escape
+                        // this thread and end the process.
+                        _log.Write(exc.ToString());
+                        _stop = true;
+                        _tagcount = 0;
+                    }
 
                 } while ((_tagcount != 0) && ((!_stop) || (!_force)));
 
-                if (RealTimeInventoryFinished != null)
-                    RealTimeInventoryFinished(_totalcount);
+                RealTimeInventoryFinishedHandler _finished = RealTimeInventoryFinished;
+                if (_finished != null)
+                    _finished(_totalcount);
             }
             while (_param.Loop && !_stop);
         }

@@ -59,7 +59,7 @@ namespace Quabera
         public override void Open()
         {
             char[] _tab = { '\t' };
-            StreamReader _sr = new StreamReader(_path);
+            using StreamReader _sr = new StreamReader(_path);
             _command.Clear();
             while (!_sr.EndOfStream)
             {

@@ -47,8 +47,11 @@ namespace Quabera
                 // length 8 sends offset 0004, length 0004.
                 _resp = _reader.StxEtxRequest("1069" + (_pos/2).ToString("X4") + (_len/2).ToString("X4") + src.Substring(_pos, _len));
                 _pos += _len;
+                // A rejected chunk interrupts the transfer.
+                if (_resp != "106900")
+                    break;
             }
-            // Only the last chunk's response is checked; an empty source sends nothing and returns
+            // True only when every chunk was accepted; an empty source sends nothing and returns
             // false.
             if (_resp == "106900")
                 _success = true;
@@ -93,7 +96,7 @@ namespace Quabera
         public string[] GetConfigurations()
         {
             // Walks the configurations by switching repeatedly until it is back at the one that
-            // was active first.
+            // was active first, or at one it has already listed.
             string _first;
             string _current;
             System.Collections.Generic.List<string> _list = new System.Collections.Generic.List<string>();
@@ -101,9 +104,11 @@ namespace Quabera
             _first = QueryConfiguration();
             do
             {
-                // Switching without a name loads the default configuration, so the loop only ends
-                // if the sequence returns to the first one.
+                // Switching without a name loads the default configuration, so a sequence that
+                // repeats without returning to the first one ends the walk too.
                 _current = SwitchConfiguration();
+                if (_list.Contains(_current))
+                    break;
                 _list.Add(_current);
             }
             while (_first != _current);

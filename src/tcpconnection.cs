@@ -65,7 +65,9 @@ namespace Quabera
 
         public override void Open()
         {
-            // A new client is created on each Open, since a closed TcpClient cannot connect again.
+            // A new client is created on each Open, since a closed TcpClient cannot connect again;
+            // the one it replaces is released.
+            _client.Dispose();
             _client = new TcpClient();
             _client.Connect(_name, _port);
             _stream = _client.GetStream();
@@ -118,9 +120,11 @@ namespace Quabera
         {
             try
             {
-                // ReadByte returns -1 at end of stream, which the cast turns into char 0xFFFF
-                // instead of an error.
-                return (char)_stream.ReadByte();
+                // ReadByte returns -1 at end of stream, when the reader has closed the connection.
+                int _byte = _stream.ReadByte();
+                if (_byte < 0)
+                    throw new InvalidOperationException("The reader closed the connection.");
+                return (char)_byte;
             }
             catch (IOException)
             {

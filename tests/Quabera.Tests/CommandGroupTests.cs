@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Quabera.Tests
@@ -43,8 +44,8 @@ namespace Quabera.Tests
         public void SmartReadCommands()
         {
             SmartRead smart = Simulator.Open("1068\t1068ABCD", "1076\t1076CFG1", "1077CFG2\t1077CFG2", "1077\t1077CFG1",
-                "10690000000401020304\t1069", "10690004000405060708\t1069", "106900080001AB\t106900",
-                "106900000001AB\t106901").SmartRead;
+                "10690000000401020304\t106900", "10690004000405060708\t106900", "106900080001AB\t106900",
+                "106900000001AB\t106901", "10690000000409080706\t106901", "1069000400010E\t106900").SmartRead;
 
             Assert.Equal("ABCD", smart.GetConfiguration());
             Assert.Equal("CFG1", smart.QueryConfiguration());
@@ -52,6 +53,12 @@ namespace Quabera.Tests
             Assert.Equal(new string[] { "CFG1" }, smart.GetConfigurations());
             Assert.True(smart.SetConfiguration("0102030405060708AB"));
             Assert.False(smart.SetConfiguration("AB"));
+            Assert.False(smart.SetConfiguration("090807060E"));
+
+            SmartRead otherActive = Simulator.Open("1076\t1076CFG2", "1077\t1077CFG1").SmartRead;
+            Task<string[]> list = Task.Run(() => otherActive.GetConfigurations());
+            Assert.True(list.Wait(5000));
+            Assert.Equal(new string[] { "CFG1" }, list.Result);
         }
     }
 }

@@ -72,6 +72,14 @@ namespace Quabera.Tests
             Send(_last, text);
         }
 
+        /// <summary>
+        /// Closes the sending side of the last connection, as a reader does that hangs up.
+        /// </summary>
+        public void Hangup()
+        {
+            _last.Socket.Shutdown(SocketShutdown.Send);
+        }
+
         private void Accept()
         {
             try

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Quabera.Tests
@@ -68,6 +69,12 @@ namespace Quabera.Tests
             Assert.Equal(reply[0], reader.ReadChar());
             Thread.Sleep(200);
             Assert.Equal(reply.Substring(1), reader.ReadExisting());
+
+            _loopback.Send("E004");
+            _loopback.Hangup();
+            Task<Exception> closed = Task.Run(() => Record.Exception(() => reader.ReadLine()));
+            Assert.True(closed.Wait(5000));
+            Assert.IsType<InvalidOperationException>(closed.Result);
         }
 
         [Fact]
