@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -41,7 +42,7 @@ namespace Quabera.Tests
         }
 
         [Fact]
-        public void SmartReadCommands()
+        public async Task SmartReadCommands()
         {
             SmartRead smart = Simulator.Open("1068\t1068ABCD", "1076\t1076CFG1", "1077CFG2\t1077CFG2", "1077\t1077CFG1",
                 "10690000000401020304\t106900", "10690004000405060708\t106900", "106900080001AB\t106900",
@@ -56,9 +57,8 @@ namespace Quabera.Tests
             Assert.False(smart.SetConfiguration("090807060E"));
 
             SmartRead otherActive = Simulator.Open("1076\t1076CFG2", "1077\t1077CFG1").SmartRead;
-            Task<string[]> list = Task.Run(() => otherActive.GetConfigurations());
-            Assert.True(list.Wait(5000));
-            Assert.Equal(new string[] { "CFG1" }, list.Result);
+            string[] list = await Task.Run(() => otherActive.GetConfigurations()).WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(new string[] { "CFG1" }, list);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Quabera.Tests
         }
 
         [Fact]
-        public void RawInputAndOutput()
+        public async Task RawInputAndOutput()
         {
             Reader reader = new Reader(IPAddress.Loopback);
 
@@ -72,9 +72,8 @@ namespace Quabera.Tests
 
             _loopback.Send("E004");
             _loopback.Hangup();
-            Task<Exception> closed = Task.Run(() => Record.Exception(() => reader.ReadLine()));
-            Assert.True(closed.Wait(5000));
-            Assert.IsType<InvalidOperationException>(closed.Result);
+            Exception closed = await Task.Run(() => Record.Exception(() => reader.ReadLine())).WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.IsType<InvalidOperationException>(closed);
         }
 
         [Fact]
