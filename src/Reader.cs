@@ -26,7 +26,7 @@ namespace Quabera
         /// Shared by all instances and created once per process, so device searches never depend on
         /// a Reader being constructed.
         /// </summary>
-        private static DeviceDiscovery _operatingsystem = DeviceDiscovery.Get();
+        private static DeviceDiscovery _discovery = DeviceDiscovery.Get();
         private Supports _supports;
         private SystemControl _systemcontrol;
         private PeripheryControl _peripherycontrol;
@@ -348,7 +348,7 @@ namespace Quabera
         /// <returns>A list of devices</returns>
         public static Device[] GetTcpIpPorts(int timeout = 1000)
         {
-            return _operatingsystem.Search(ConnectionType.TcpIp, timeout);
+            return _discovery.Search(ConnectionType.TcpIp, timeout);
         }
         /// <summary>
         /// Searches for Devices that are connected via a serial port.
@@ -356,7 +356,7 @@ namespace Quabera
         /// <returns>A list of devices.</returns>
         public static Device[] GetSerialPorts()
         {
-            return _operatingsystem.Search(ConnectionType.Serial, 1000);
+            return _discovery.Search(ConnectionType.Serial, 1000);
         }
         /// <summary>
         /// Searches for Devices that are connected via USB.
@@ -364,7 +364,7 @@ namespace Quabera
         /// <returns>A list of devices.</returns>
         public static Device[] GetUsbPorts()
         {
-            return _operatingsystem.Search(ConnectionType.Usb, 1000);
+            return _discovery.Search(ConnectionType.Usb, 1000);
         }
         /// <summary>
         /// Searches for Devices that are connected via bluetooth.
@@ -384,7 +384,7 @@ namespace Quabera
                 type |= ConnectionType.BluetoothIn;
             if (ingoingdefault)
                 type |= ConnectionType.BluetoothDefaultIn;
-            return _operatingsystem.Search(type, 1000);
+            return _discovery.Search(type, 1000);
         }
         /// <summary>
         /// Searches for Devices that are connected via all possible types.
@@ -394,7 +394,7 @@ namespace Quabera
         /// <returns>A list of devices.</returns>
         public static Device[] GetPorts(ConnectionType type = ConnectionType.All, int timeout = 1000)
         {
-            return _operatingsystem.Search(type, timeout);
+            return _discovery.Search(type, timeout);
         }
         /// <summary>
         /// Closes the connection
