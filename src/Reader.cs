@@ -311,9 +311,8 @@ namespace Quabera
         internal static char Checksum(string src)
         {
             char _checksum = '\x0';
-            var _srcArr = src.ToCharArray();
             for (int i = 0; i < src.Length; i++)
-                _checksum ^= _srcArr[i];
+                _checksum ^= src[i];
             return _checksum;
         }
         #endregion

@@ -88,15 +88,13 @@ namespace Quabera
         public override string ReadTo(string stop)
         {
             //handy little windows-isn
-            string ret = _port.ReadTo(stop);
-            return ret;
+            return _port.ReadTo(stop);
         }
 
         public override char ReadChar()
         {
             //handy little windows-isn
-            char ret = (char)_port.ReadChar();
-            return ret;
+            return (char)_port.ReadChar();
         }
 
 
@@ -104,8 +102,7 @@ namespace Quabera
         public override string ReadExisting()
         {
             //handy little windows-isn
-            string ret = _port.ReadExisting();
-            return ret;
+            return _port.ReadExisting();
         }
 
         public override string Target

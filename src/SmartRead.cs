@@ -36,7 +36,6 @@ namespace Quabera
             // remains.
             ushort _len = 8;
             string _resp = "";
-            bool _success = false;
 
             while (_pos < src.Length)
             {
@@ -53,10 +52,7 @@ namespace Quabera
             }
             // True only when every chunk was accepted; an empty source sends nothing and returns
             // false.
-            if (_resp == "106900")
-                _success = true;
-
-            return _success;
+            return _resp == "106900";
         }
         /// <summary>
         /// Suspends the smart read loop on the reader

@@ -15,7 +15,7 @@ namespace Quabera
         {
             _resp = resp;
             // The last character of the frame is the checksum the reader sent.
-            _received = (byte)resp.ToCharArray()[resp.Length - 1];
+            _received = (byte)resp[resp.Length - 1];
             // The checksum of everything received before it.
             _expected = (byte)Reader.Checksum(resp.Substring(0, resp.Length - 1));
         }

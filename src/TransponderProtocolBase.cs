@@ -15,7 +15,7 @@ namespace Quabera
             // characters with 'y' at index 6 meaning the alarm is set.
             string reply = _reader.StxEtxRequest(functionNumber+"n");
             if(reply.Length == 7)
-                return reply.Substring(6, 1) == "y" ? true : false;
+                return reply.Substring(6, 1) == "y";
             else
                 throw new StxEtxException();
         }
