@@ -24,20 +24,20 @@ namespace Quabera
                 var usbserCount = UInt16.Parse(usbser.GetValue("Count").ToString());
                 for (uint i = 0; i < usbserCount; ++i)
                 {
-                    var serser = ((string)usbser.GetValue(i.ToString()));
+                    var usbserDevice = (string)usbser.GetValue(i.ToString());
                     // Composite devices (Pid 0002 or 0004) have CDC interfaces under usbccgp; a
                     // parent is matched by finding its ParentIdPrefix in the usbser instance path.
-                    if (IsUsbMultiCdc(serser))
+                    if (IsUsbMultiCdc(usbserDevice))
                     {
                         var usbccgp = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\usbccgp\Enum");
-                        var usbccgpc = UInt16.Parse(usbccgp.GetValue("Count").ToString());
-                        for(int n=0; n < usbccgpc; ++n)
+                        var usbccgpCount = UInt16.Parse(usbccgp.GetValue("Count").ToString());
+                        for(int n=0; n < usbccgpCount; ++n)
                         {
-                            var ccgp = ((string)usbccgp.GetValue(n.ToString()));
+                            var ccgp = (string)usbccgp.GetValue(n.ToString());
                             if (IsUsbMultiCdc(ccgp))
                             {
-                                var p = (string)Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + ccgp).GetValue("ParentIdPrefix");
-                                if (serser.Contains(p))
+                                var parentIdPrefix = (string)Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + ccgp).GetValue("ParentIdPrefix");
+                                if (usbserDevice.Contains(parentIdPrefix))
                                 {
                                     ret.Add(CreateUsbDevice(i, ccgp));
                                 }
@@ -45,9 +45,9 @@ namespace Quabera
                         }
                     }
                     // Pid 0001 is a plain CDC device and is used directly.
-                    if (serser.StartsWith(@"USB\Vid_197e&Pid_0001", StringComparison.OrdinalIgnoreCase))
+                    if (usbserDevice.StartsWith(@"USB\Vid_197e&Pid_0001", StringComparison.OrdinalIgnoreCase))
                     {
-                        ret.Add(CreateUsbDevice(i, serser));
+                        ret.Add(CreateUsbDevice(i, usbserDevice));
                     }
                 }
             }
@@ -63,7 +63,7 @@ namespace Quabera
                    dev.StartsWith(@"USB\Vid_197e&Pid_0004", StringComparison.OrdinalIgnoreCase);
         }
 
-        Device CreateUsbDevice(uint usbser, string usb)
+        Device CreateUsbDevice(uint usbserIndex, string usb)
         {
             Device dev = new Device();
             // Fixed offsets in the instance path: four hex digits at 22 give the reader type and
@@ -80,7 +80,7 @@ namespace Quabera
             // An unknown type prints as a number, so a numeric name is replaced by a generic one.
             if (UInt16.TryParse(dev.Name, out trashValue))
                 dev.Name = "Quabera USB Reader";
-            dev.Port = GetUsbPortName(usbser);
+            dev.Port = GetUsbPortName(usbserIndex);
             dev.Type = ConnectionType.Usb;
             return dev;
         }
