@@ -30,8 +30,8 @@ namespace Quabera
             _port.Parity = Parity.None;
             _port.StopBits = StopBits.One;
             _port.ReadTimeout = 5000;
-            // Code page 28591 keeps each byte 0–255 as one char, which matches the TCP connection.
-            _port.Encoding = System.Text.Encoding.GetEncoding(28591);
+            // Latin-1 keeps each byte 0–255 as one char, which matches the TCP connection.
+            _port.Encoding = System.Text.Encoding.Latin1;
         }
 
         public override bool IsOpen

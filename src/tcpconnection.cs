@@ -89,9 +89,9 @@ namespace Quabera
 
         public override void Write(string src)
         {
-            // Code page 28591 maps each char 0–255 to one byte, so the bytes sent match the chars
-            // of the command.
-            byte[] data = Encoding.GetEncoding(28591).GetBytes(src);
+            // Latin-1 maps each char 0–255 to one byte, so the bytes sent match the chars of the
+            // command.
+            byte[] data = Encoding.Latin1.GetBytes(src);
             _stream.Write(data, 0, data.Length);
         }
 
