@@ -86,7 +86,7 @@ namespace Quabera
             return _reader.StxEtxRequest("1077" + name).Substring(4);
         }
         /// <summary>
-        /// Gets all configipations
+        /// Gets all configurations
         /// </summary>
         /// <returns>An array of strings</returns>
         public string[] GetConfigurations()

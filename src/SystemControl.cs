@@ -105,7 +105,7 @@ namespace Quabera
             return ushort.Parse(_reader.StxEtxRequest("1010" + ((byte)key).ToString("X2")).Substring(4), System.Globalization.NumberStyles.HexNumber);
         }
         /// <summary>
-        /// Edits a cuntifation of the specified key on the device.
+        /// Edits the system setting of the specified key on the device.
         /// </summary>
         /// <param name="key">The key.</param>
         /// <param name="value">The value.</param>
